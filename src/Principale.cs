@@ -59,6 +59,9 @@ namespace MegamicrosACQ32
       
         public static int TimeOut;              // En millisecondes
         public static int nb_voies;
+        public static int nb_en_vol;                            // Transferts de l'anneau encore soumis
+        private static unsafe libusb_transfer_cb_fn rappel = new libusb_transfer_cb_fn(rappel_transfert);
+        private static IntPtr pointeur_rappel = Marshal.GetFunctionPointerForDelegate(rappel);
 
         public int num_freq;
 
@@ -158,8 +161,32 @@ namespace MegamicrosACQ32
             // ring that fn_callback walks with num_pkt % 8.
             transf_arret = (bool*)Module1.fa(8u);
             pos_compteur = (uint*)Module1.fa(32u);
-            transfert = (libusb_transfer**)Module1.fa(32u);
-            buffers = (sbyte**)Module1.fa(32u);
+            transfert = (libusb_transfer**)Module1.fa((uint)(8 * IntPtr.Size));
+            buffers = (sbyte**)Module1.fa((uint)(8 * IntPtr.Size));
+        }
+
+        public unsafe Principale()
+        {
+            int i;
+
+            InitializeComponent();
+            txtBox_Info = textBox_Info;
+            buf = (byte*)Module1.fa(64u);
+            R_jet = (int*)Module1.fa(128u * 4u);
+            V_jet = (int*)Module1.fa(128u * 4u);
+            B_jet = (int*)Module1.fa(128u * 4u);
+            num_mic_valid = (int*)Module1.fa(32u * 4u);
+            TimeOut = 1000;
+            creation_cases();
+            init_colorbar();
+
+            // Seul le bouton Init est actif tant que le boîtier n'est pas initialisé.
+            for (i = 0; i < 12; i++)
+            {
+                enabled[i] = false;
+            }
+            enabled[0] = true;
+            enable();
         }
 
         protected unsafe override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -957,6 +984,194 @@ namespace MegamicrosACQ32
             file_open = false;
             record = checkBox_Record.Checked;
             return 0;
+        }
+        /// <summary>
+        /// Sonde le boîtier après les resets : une courte acquisition de quelques échantillons du
+        /// seul compteur, en départ logiciel, par le même anneau de transferts que Start. Renvoie 0
+        /// si le boîtier a envoyé ses données sans timeout ni erreur, -1 sinon ; le boîtier est
+        /// ensuite remis à zéro.
+        /// </summary>
+        public unsafe int test_boitier()
+        {
+            uint nb_echantillons = 16;
+            int n_oct = 4;
+            int nb_arg = 1;
+
+            // fn_callback écrirait dans Filep si l'enregistrement restait actif.
+            record = false;
+            compteur = true;
+            status = false;
+            nb_voies = 1;
+
+            buf[0] = (byte)n_oct;
+            buf[1] = (byte)nb_echantillons;
+            buf[2] = 0;
+            buf[3] = 0;
+            buf[4] = 0;
+            commande(n_oct);
+            envoi_voies(0);
+            lancer_transferts((uint)TimeOut);
+
+            // Sous-commande 2 : départ, ici logiciel (0).
+            buf[0] = 2;
+            buf[1] = 0;
+            commande(nb_arg);
+            while (nb_en_vol > 0)
+            {
+                traite_evenements();
+            }
+            reset_micros();
+
+            if (err_timeout || ntr != nb_echantillons * 4)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Envoie la sélection des voies, sous-commande 5 : un octet par faisceau (bit j pour le
+        /// micro j), puis un octet avec le compteur (bit 0) et le status (bit 1).
+        /// </summary>
+        public unsafe int envoi_voies(uint masque)
+        {
+            int nb_arg = 5;
+            int i;
+
+            buf[0] = 5;
+            for (i = 0; i < 4; i++)
+            {
+                buf[1 + i] = (byte)(masque >> (8 * i));
+            }
+            buf[5] = (byte)((compteur ? 1 : 0) | (status ? 2 : 0));
+            return commande(nb_arg);
+        }
+
+        /// <summary>
+        /// Prépare et soumet l'anneau des huit transferts bulk que parcourt fn_callback (point
+        /// d'accès 0x81, paquets de 1048576 octets, un timeout de delai ms chacun), après avoir
+        /// remis son état à zéro. Sert à Start comme à la sonde test_boitier.
+        /// </summary>
+        public unsafe void lancer_transferts(uint delai)
+        {
+            int k;
+            int r;
+
+            num_pkt = 0;
+            ntr = 0;
+            ntw = 0;
+            fini = false;
+            erreur_compteur = false;
+            err_timeout = false;
+            stopped = false;
+            aborted = false;
+            nb_en_vol = 0;
+
+            // D'un paquet de 262144 mots au suivant, le mot compteur avance de increment_position
+            // places modulo nb_voies et sa valeur de increment_compteur.
+            increment_compteur = (262144 + nb_voies - 1) / nb_voies;
+            increment_position = increment_compteur * nb_voies - 262144;
+
+            for (k = 0; k < 8; k++)
+            {
+                // Les transferts et leurs tampons sont alloués une fois pour toutes.
+                if (transfert[k] == null)
+                {
+                    transfert[k] = Module1.libusb_alloc_transfer(0);
+                    buffers[k] = (sbyte*)Module1.fa(1048576u);
+                }
+                transfert[k]->dev_handle = handle;
+                transfert[k]->endpoint = 0x81;
+                transfert[k]->type = Module1.LIBUSB_TRANSFER_TYPE_BULK;
+                transfert[k]->timeout = delai;
+                transfert[k]->buffer = (byte*)buffers[k];
+                transfert[k]->length = 1048576;
+                transfert[k]->callback = pointeur_rappel;
+                transf_arret[k] = false;
+            }
+            for (k = 0; k < 8; k++)
+            {
+                r = Module1.libusb_submit_transfer(transfert[k]);
+                if (r != 0)
+                {
+                    call_verb(string.Format("Erreur lancement transfert {0:G}, retour = {1:G}\r\n", k, r), 0);
+                    transf_arret[k] = true;
+                }
+                else
+                {
+                    nb_en_vol++;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rappel de libusb pour chaque transfert de l'anneau. fn_callback ne remet en file qu'un
+        /// paquet complet dont la tâche n'est pas arrêtée ; nb_en_vol suit ainsi les transferts
+        /// encore soumis, car fini peut arriver avant le retour des derniers annulés.
+        /// </summary>
+        private static unsafe void rappel_transfert(libusb_transfer* transfert_k)
+        {
+            uint k = num_pkt % 8;
+            bool complet = (transfert_k->status == libusb_transfer_status.LIBUSB_TRANSFER_COMPLETED);
+
+            nb_en_vol--;
+            fn_callback();
+            if (complet && !transf_arret[k])
+            {
+                nb_en_vol++;
+            }
+        }
+
+        /// <summary>
+        /// Traite les événements libusb pendant au plus 10 ms : les transferts terminés passent
+        /// alors par rappel_transfert.
+        /// </summary>
+        public static unsafe void traite_evenements()
+        {
+            timeval tv;
+
+            tv.tv_sec = 0;
+            tv.tv_usec = 10000;
+            Module1.libusb_handle_events_timeout(null, &tv);
+        }
+
+        /// <summary>
+        /// Colore la case de chaque micro sélectionné d'après son niveau dans le paquet k :
+        /// 20·log10 de la valeur efficace de ses échantillons, sur l'échelle 0-120 dB de la barre.
+        /// Les trames sont repérées par la position du paquet dans le flux.
+        /// </summary>
+        public unsafe void affiche_niveaux(uint k, bool flottant)
+        {
+            uint nb_mots = a_ecrire[k] / 4;
+            int decalage = (int)(((ntr - a_ecrire[k]) / 4) % (ulong)nb_voies);
+            int premiere = compteur ? 1 : 0;
+            int* mots = (int*)buffers[k];
+            float* reels = (float*)buffers[k];
+            int m;
+            int indice;
+            uint i;
+            uint n;
+            double somme;
+            double x;
+
+            for (m = 0; m < nb_micros; m++)
+            {
+                somme = 0;
+                n = 0;
+                for (i = (uint)((premiere + m - decalage + nb_voies) % nb_voies); i < nb_mots; i += (uint)nb_voies)
+                {
+                    x = flottant ? reels[i] : mots[i];
+                    somme += x * x;
+                    n++;
+                }
+                if (n == 0)
+                {
+                    continue;
+                }
+                indice = (int)(10.0 * Math.Log10(somme / n) * 127.0 / 120.0);
+                indice = Math.Max(0, Math.Min(127, indice));
+                grid_n[num_mic_valid[m] / 8, num_mic_valid[m] % 8].BackColor = Color.FromArgb(R_jet[indice], V_jet[indice], B_jet[indice]);
+            }
         }
         #region Code généré par le Concepteur Windows Form
 
@@ -1973,6 +2188,244 @@ namespace MegamicrosACQ32
                 buf[1] = (byte)DELAY[listBox_Freq.TopIndex];
             }
             this.commande(nb_args);
+        }
+
+        /// <summary>
+        /// La fréquence choisie est la ligne du haut de la liste, qui n'en montre qu'une. Envoie
+        /// son diviseur FREQ[num_freq] (sous-commande 1), puis le délai qui lui correspond ; retour
+        /// reste à 0 si tout est passé. Le nombre d'échantillons dépend de la fréquence : il est
+        /// à renvoyer.
+        /// </summary>
+        private unsafe void listBox_Freq_Click(object sender, EventArgs e)
+        {
+            int nb_arg = 1;
+
+            if (!initialisation_FX3)
+                retour = init_USB();
+            if (retour != 0)
+            {
+                return;
+            }
+            num_freq = listBox_Freq.TopIndex;
+            frequence = 500000.0f / FREQ[num_freq];
+
+            buf[0] = 1;
+            buf[1] = (byte)FREQ[num_freq];
+            if (commande(nb_arg) < 0)
+            {
+                retour = -1;
+                call_verb("Erreur à l'envoi de la fréquence !\r\n", 0);
+                return;
+            }
+            numericUpDown_Delay_ValueChanged(sender, e);
+            clock_def = true;
+            count_def = false;
+        }
+
+        private void button_Fichier_Click(object sender, EventArgs e)
+        {
+            // Annulé, le choix précédent reste.
+            if (saveFileDialog_Data.ShowDialog() == DialogResult.OK)
+            {
+                acqui_name = saveFileDialog_Data.FileName;
+            }
+        }
+
+        private void button_Comment_Click(object sender, EventArgs e)
+        {
+            // Un premier clic ouvre la saisie, le suivant la ferme et garde le texte.
+            if (groupBox_Comment.Visible == false)
+            {
+                groupBox_Comment.Show();
+            }
+            else
+            {
+                groupBox_Comment.Hide();
+                commentaire = textBox_Comment.Text;
+                commentaires = (commentaire.Length != 0);
+            }
+        }
+
+        /// <summary>
+        /// Lance l'acquisition : envoie au boîtier ce qui n'est pas encore réglé, la sélection des
+        /// voies, le type de données, puis le départ, et reçoit le flux par l'anneau des huit
+        /// transferts jusqu'à la fin, Stop ou Abort, en affichant les niveaux.
+        /// </summary>
+        private unsafe void button_Start_Click(object sender, EventArgs e)
+        {
+            int i;
+            int j;
+            uint k;
+            int nb_arg = 1;
+            uint masque = 0;
+            uint delai;
+            bool flottant;
+            bool annulation = false;
+            byte declenche = 0;
+            string trig;
+            string micros = "";
+            RadioButton[] modes = { radioButton_Start_FM, radioButton_Start_FD, radioButton_Start_EH, radioButton_Start_EB };
+
+            if (record && string.IsNullOrEmpty(acqui_name))
+            {
+                button_Fichier_Click(sender, e);
+                if (string.IsNullOrEmpty(acqui_name))
+                {
+                    call_verb("Aucun fichier choisi : acquisition non lancée\r\n", 0);
+                    return;
+                }
+            }
+            if (!clock_def)
+            {
+                listBox_Freq_Click(sender, e);
+            }
+            if (retour == 0 && !count_def)
+            {
+                calcul_count(sender, e);
+            }
+            if (retour != 0)
+            {
+                return;
+            }
+
+            // Voies du flux : le compteur, les micros cochés dans l'ordre des faisceaux, le status.
+            compteur = checkBox_Compteur.Checked;
+            status = checkBox_Status.Checked;
+            flottant = radioButton_Float.Checked;
+            nb_micros = 0;
+            for (i = 0; i < 4; i++)
+            {
+                for (j = 0; j < 8; j++)
+                {
+                    if (grid[i, j].Checked)
+                    {
+                        num_mic_valid[nb_micros] = i * 8 + j;
+                        nb_micros++;
+                        masque |= 1u << (i * 8 + j);
+                        micros += string.Format(" {0:G}", i * 8 + j);
+                    }
+                }
+            }
+            nb_voies = nb_micros + (compteur ? 1 : 0) + (status ? 1 : 0);
+            if (nb_voies == 0)
+            {
+                call_verb("Aucune voie sélectionnée !\r\n", 0);
+                return;
+            }
+            envoi_voies(masque);
+            // Sous-commande 6 : type des données, 0 entier, 1 flottant.
+            buf[0] = 6;
+            buf[1] = (byte)(flottant ? 1 : 0);
+            commande(nb_arg);
+
+            // Déclenchement : 0 logiciel, 0x10 + mode pour Trig1.
+            trig = radioButton_Start_Soft.Text;
+            if (radioButton_Start_Trig1.Checked)
+            {
+                for (i = 0; i < 4; i++)
+                {
+                    if (modes[i].Checked)
+                    {
+                        declenche = (byte)(0x10 + i);
+                        trig = radioButton_Start_Trig1.Text + " " + modes[i].Text;
+                    }
+                }
+            }
+
+            if (record)
+            {
+                Filep = Module1.fopen(acqui_name, "wb");
+                if (Filep == null)
+                {
+                    call_verb(string.Format("Impossible d'ouvrir {0} !\r\n", acqui_name), 0);
+                    return;
+                }
+                file_open = true;
+                log = new StreamWriter(Path.ChangeExtension(acqui_name, ".txt"));
+                log.WriteLine("Date : {0}", DateTime.Now);
+                log.WriteLine("Fréquence : {0} Hz", frequence);
+                log.WriteLine(count != 0 ? string.Format("Durée : {0} s ({1} échantillons)", duree, count) : "Durée : non définie");
+                log.WriteLine("Micros ({0}) :{1}", nb_micros, micros);
+                log.WriteLine("Compteur : {0}", compteur ? "oui" : "non");
+                log.WriteLine("Status : {0}", status ? "oui" : "non");
+                log.WriteLine("Type : {0}", flottant ? radioButton_Float.Text : radioButton_Integer.Text);
+                log.WriteLine("Trig : {0}", trig);
+                if (commentaires)
+                {
+                    log.WriteLine("Commentaire : {0}", commentaire);
+                }
+                log.Close();
+            }
+
+            // Chaque transfert attend au plus TimeOut plus la durée des huit paquets à ce débit.
+            delai = (uint)TimeOut + (uint)(8000.0 * 262144 / nb_voies / frequence);
+            lancer_transferts(delai);
+            buf[0] = 2;
+            buf[1] = declenche;
+            commande(nb_arg);
+            started = true;
+            num_pkt_aff = 0;
+
+            affiche_cases(true);
+            button_Start.Hide();
+            button_Stop.Show();
+            button_Abort.Show();
+            for (i = 0; i < 12; i++)
+            {
+                enabled[i] = false;
+            }
+            enabled[10] = true;
+            enable();
+
+            while (nb_en_vol > 0)
+            {
+                traite_evenements();
+                // Abort : les transferts encore en vol sont annulés et les micros remis à zéro.
+                if (aborted && !annulation)
+                {
+                    for (k = 0; k < 8; k++)
+                    {
+                        if (!transf_arret[k])
+                        {
+                            Module1.libusb_cancel_transfer(transfert[k]);
+                        }
+                    }
+                    reset_micros();
+                    annulation = true;
+                }
+                if (num_pkt != num_pkt_aff)
+                {
+                    num_pkt_aff = num_pkt;
+                    k = (num_pkt - 1) % 8;
+                    if (transfert[k]->status == libusb_transfer_status.LIBUSB_TRANSFER_COMPLETED && a_ecrire[k] != 0)
+                    {
+                        affiche_niveaux(k, flottant);
+                    }
+                    if (count != 0)
+                    {
+                        progressBar_Progress.Value = (int)Math.Min(100UL, 100UL * ntr / ((ulong)count * (ulong)nb_voies * 4UL));
+                    }
+                    label_Duree_Ecoulee.Text = string.Format("Durée écoulée : {0:F1} s", ntr / (4.0 * nb_voies * frequence));
+                }
+                Application.DoEvents();
+            }
+
+            if (file_open)
+            {
+                Module1.fclose(Filep);
+                file_open = false;
+            }
+            started = false;
+            call_verb(string.Format("Acquisition terminée : {0:N0} octets reçus, {1:N0} octets écrits\r\n", ntr, ntw), 0);
+            affiche_cases(false);
+            button_Start.Show();
+            button_Stop.Hide();
+            button_Abort.Hide();
+            for (i = 0; i < 12; i++)
+            {
+                enabled[i] = true;
+            }
+            enable();
         }
     }
 }
