@@ -2200,6 +2200,7 @@ namespace MegamicrosACQ32
         {
             int nb_arg = 1;
 
+            retour = 0;
             if (!initialisation_FX3)
                 retour = init_USB();
             if (retour != 0)
