@@ -281,8 +281,8 @@ namespace MegamicrosACQ32
         }
         /// <summary>
         /// Opens the acquisition unit by its vendor and product ids and claims interface 0. Returns
-        /// 0 when found, -1 otherwise; initialisation_FX3 is the flag the other handlers check
-        /// before sending anything.
+        /// 0 when found and claimed, -1 otherwise; initialisation_FX3 is the flag the other handlers
+        /// check before sending anything.
         /// </summary>
         public unsafe int init_USB()
         {
@@ -308,6 +308,15 @@ namespace MegamicrosACQ32
             if (handle != null)
             {
                 r = Module1.libusb_claim_interface(handle, 0);
+                // Interface 0 held by another program: the unit cannot be driven from here.
+                if (r != 0)
+                {
+                    Module1.libusb_close(handle);
+                    handle = null;
+                    call_verb(string.Format("Megamicros non disponible (interface occupée), retour = {0:G} !\r\n", r), 1);
+                    GC.KeepAlive(this);
+                    return -1;
+                }
                 call_verb("Liaison USB activée !\r\n", 0);
                 initialisation_FX3 = true;
                 GC.KeepAlive(this);
@@ -710,8 +719,9 @@ namespace MegamicrosACQ32
             
             else if (transfert_k->status != libusb_transfer_status.LIBUSB_TRANSFER_COMPLETED)
             {
-                // On a timeout or any other failure the slot is cancelled instead of resubmitted,
-                // so it will come back once more as cancelled and be counted toward fini.
+                // On a timeout or any other failure the transfer has already come back, so there
+                // is nothing left to cancel: the slot is marked stopped instead of resubmitted and
+                // counted toward fini as a cancelled slot is.
                 if (transfert_k->status == libusb_transfer_status.LIBUSB_TRANSFER_TIMED_OUT)
                 {
                     err_timeout = true;
@@ -726,7 +736,12 @@ namespace MegamicrosACQ32
                 {
                     call_verb(string.Format("Erreur lors du transfert du paquet {0:N0} status {1:G}\r\n", num_pkt, (int)transfert_k->status), 0);
                 }
-                Module1.libusb_cancel_transfer(transfert_k);
+                transf_arret[num_pkt % 8] = true;
+                fini = true;
+                for (i = 0; i < 8; i++)
+                {
+                    fini = fini && transf_arret[i];
+                }
                 num_pkt++;
 
             }

@@ -104,6 +104,27 @@ public class AcquisitionTests : Banc
     }
 
     [Fact]
+    public unsafe void Un_transfert_en_timeout_est_arrete_et_compte_pour_la_fin()
+    {
+        Clic("button_Init");
+        // Le dernier transfert de l'anneau encore en vol revient en timeout : il n'y a plus rien
+        // à annuler, la tâche doit être arrêtée ici et l'anneau fini.
+        Principale.num_pkt = 1;
+        Principale.fini = false;
+        for (int k = 0; k < 8; k++)
+        {
+            Principale.transf_arret[k] = (k != 1);
+        }
+        Principale.transfert[1]->status = libusb_transfer_status.LIBUSB_TRANSFER_TIMED_OUT;
+
+        Principale.fn_callback();
+
+        Assert.True(Principale.transf_arret[1]);
+        Assert.True(Principale.fini);
+        Assert.Contains("TIMEOUT lors du transfert du paquet 1", Info);
+    }
+
+    [Fact]
     public void Sept_voies_en_flottant_sur_Trig1_tiennent_le_compteur_d_un_paquet_a_l_autre()
     {
         string dat = Preparer("sept");
