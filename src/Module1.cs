@@ -64,7 +64,7 @@ namespace MegamicrosACQ32
     }
 
     /// <summary>
-    /// Fonctions natives du programme : libusb-1.0, le runtime C et l'allocation mémoire.
+    /// Fonctions natives du programme : libusb-1.0 et le runtime C (fichiers, mémoire).
     /// </summary>
     public static unsafe class Module1
     {
@@ -73,21 +73,8 @@ namespace MegamicrosACQ32
 
         public const byte LIBUSB_TRANSFER_TYPE_BULK = 2;
 
-        /// <summary>
-        /// Alloue octets octets mis à zéro, jamais libérés : les tables du programme vivent
-        /// autant que lui.
-        /// </summary>
-        public static void* fa(uint octets)
-        {
-            byte* p = (byte*)Marshal.AllocHGlobal((int)octets);
-            uint i;
-
-            for (i = 0; i < octets; i++)
-            {
-                p[i] = 0;
-            }
-            return p;
-        }
+        [DllImport(CRT, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void* malloc(ulong size);
 
         public static void Sleep(uint ms)
         {

@@ -157,12 +157,18 @@ namespace MegamicrosACQ32
 
         static unsafe Principale()
         {
+            int k;
+
             // These shared tables are sized in bytes for eight slots each, one per transfer in the
             // ring that fn_callback walks with num_pkt % 8.
-            transf_arret = (bool*)Module1.fa(8u);
-            pos_compteur = (uint*)Module1.fa(32u);
-            transfert = (libusb_transfer**)Module1.fa((uint)(8 * IntPtr.Size));
-            buffers = (sbyte**)Module1.fa((uint)(8 * IntPtr.Size));
+            transf_arret = (bool*)Module1.malloc(8u);
+            pos_compteur = (uint*)Module1.malloc(32u);
+            transfert = (libusb_transfer**)Module1.malloc((uint)(8 * IntPtr.Size));
+            buffers = (sbyte**)Module1.malloc((uint)(8 * IntPtr.Size));
+            for (k = 0; k < 8; k++)
+            {
+                transfert[k] = null;
+            }
         }
 
         public unsafe Principale()
@@ -171,11 +177,11 @@ namespace MegamicrosACQ32
 
             InitializeComponent();
             txtBox_Info = textBox_Info;
-            buf = (byte*)Module1.fa(64u);
-            R_jet = (int*)Module1.fa(128u * 4u);
-            V_jet = (int*)Module1.fa(128u * 4u);
-            B_jet = (int*)Module1.fa(128u * 4u);
-            num_mic_valid = (int*)Module1.fa(32u * 4u);
+            buf = (byte*)Module1.malloc(64u);
+            R_jet = (int*)Module1.malloc(128u * 4u);
+            V_jet = (int*)Module1.malloc(128u * 4u);
+            B_jet = (int*)Module1.malloc(128u * 4u);
+            num_mic_valid = (int*)Module1.malloc(32u * 4u);
             TimeOut = 1000;
             creation_cases();
             init_colorbar();
@@ -1093,7 +1099,7 @@ namespace MegamicrosACQ32
                 if (transfert[k] == null)
                 {
                     transfert[k] = Module1.libusb_alloc_transfer(0);
-                    buffers[k] = (sbyte*)Module1.fa(1048576u);
+                    buffers[k] = (sbyte*)Module1.malloc(1048576u);
                 }
                 transfert[k]->dev_handle = handle;
                 transfert[k]->endpoint = 0x81;
