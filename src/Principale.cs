@@ -195,7 +195,7 @@ namespace MegamicrosACQ32
             enable();
         }
 
-        protected unsafe override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected unsafe override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -230,7 +230,6 @@ namespace MegamicrosACQ32
             {
                 ((IDisposable)(components)).Dispose();
             }
-            GC.KeepAlive(this);
         }
         /// <summary>
         /// Sends a vendor control request with no wValue or wIndex; the request code carries the
@@ -320,18 +319,15 @@ namespace MegamicrosACQ32
                     Module1.libusb_close(handle);
                     handle = null;
                     call_verb(string.Format("Megamicros non disponible (interface occupée), retour = {0:G} !\r\n", r), 1);
-                    GC.KeepAlive(this);
                     return -1;
                 }
                 call_verb("Liaison USB activée !\r\n", 0);
                 initialisation_FX3 = true;
-                GC.KeepAlive(this);
                 return 0;
             }
             else
             {
                 call_verb("Pas de détection de Megamicros !\r\n", 1);
-                GC.KeepAlive(this);
                 return -1;
             }
         }
@@ -989,7 +985,6 @@ namespace MegamicrosACQ32
             {
                 call_verb("Megamicros 32 ne répond pas ! \r\n", 1);
                 test_init = false;
-                GC.KeepAlive(this);
                 return -1;
             }
             
@@ -2065,7 +2060,6 @@ namespace MegamicrosACQ32
             }
            
             Module1.Sleep(1);
-            GC.KeepAlive(this);
 
         }
 
