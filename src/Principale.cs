@@ -346,18 +346,14 @@ namespace MegamicrosACQ32
         }
         public void creation_cases()
         {
-            string nom = null;
             int i;
             int j;
 
-            nom = null;
             grid = new CheckBox[4, 8];
             grid_n = new Panel[4, 8];
             faisceaux_T = new CheckBox[4];
             num_faisceaux = new Label[4];
             num_micros = new Label[9];
-            num_micros = new Label[9];
-            paq_T = new CheckBox();
             
             // The nine row labels use rows 0 to 7 for the microphones; the "T" row is placed at
             // row 9, leaving a gap row above it.
@@ -373,8 +369,8 @@ namespace MegamicrosACQ32
             }
             num_micros[8] = new Label();
             num_micros[8].Location = new Point(73, (9 * 19) + 45);
-            num_micros[8].Name = string.Format("Label_MT", new object[0]);
-            num_micros[8].Text = string.Format("T", new object[0]);
+            num_micros[8].Name = "Label_MT";
+            num_micros[8].Text = "T";
             num_micros[8].Font = new Font(num_micros[8].Font.Name, 10, num_micros[8].Font.Style, num_micros[8].Font.Unit);
             num_micros[8].Size = new Size(16, 16);
             groupBox_Micros.Controls.Add(num_micros[8]);
@@ -387,8 +383,7 @@ namespace MegamicrosACQ32
 
                     grid[i, j] = new CheckBox();
                     grid[i, j].Location = new Point((i * 23) + 96, (j * 19) + 45);
-                    nom = "Case_" + i + "_" + j;
-                    grid[i, j].Name = nom;
+                    grid[i, j].Name = "Case_" + i + "_" + j;
                     grid[i, j].Size = new Size(16, 16);
                     grid[i, j].UseVisualStyleBackColor = true;
                     grid[i, j].Checked = true;
@@ -398,8 +393,7 @@ namespace MegamicrosACQ32
 
                         grid_n[i, j] = new Panel();
                         grid_n[i, j].Location = new Point((i * 23) + 96, (j * 19) + 45);
-                        nom = "Case_n_" + i + "_" + j;
-                        grid_n[i, j].Name = nom;
+                        grid_n[i, j].Name = "Case_n_" + i + "_" + j;
                         grid_n[i, j].Size = new Size(16, 16);
                         grid_n[i, j].BackColor = Color.FromName("White");
                         groupBox_Micros.Controls.Add(grid_n[i, j]);
@@ -408,8 +402,7 @@ namespace MegamicrosACQ32
 
                 faisceaux_T[i] =  new CheckBox();
                 faisceaux_T[i].Location = new Point((i * 23) + 96, (9 * 19) + 45);
-                nom = "Faisceau_" + i;
-                faisceaux_T[i].Name = nom;
+                faisceaux_T[i].Name = "Faisceau_" + i;
                 faisceaux_T[i].Size = new Size(16, 16);
                 faisceaux_T[i].UseVisualStyleBackColor = true;
                 faisceaux_T[i].Checked = true;
@@ -446,21 +439,11 @@ namespace MegamicrosACQ32
         /// </summary>
         public void affiche_cases(bool niv)
         {
-            sbyte u, v, w, y;
             int i;
             int j;
 
-            if (niv == false)
-                v = 1;
-            else
-                v = 0;
-            num_micros[8].Visible = (v != 0);
-            
-            if (niv == false)
-                w = 1;
-            else
-                w = 0;
-            paq_T.Visible = (w != 0);
+            num_micros[8].Visible = !niv;
+            paq_T.Visible = !niv;
             
             panel_dB.Visible = niv;
             progressBar_Progress.Value = 0;
@@ -480,22 +463,11 @@ namespace MegamicrosACQ32
             {
                 for (j = 0; j < 8; j++)
                 {
-                    
-                    if (niv == false)
-                        y = 1;
-                    else
-                        y = 0;
-                    grid[i, j].Visible = (y != 0);
+                    grid[i, j].Visible = !niv;
                     grid_n[i, j].Visible = niv;
-                    Color n = Color.FromName("White");
-                    grid_n[i, j].BackColor = n;
+                    grid_n[i, j].BackColor = Color.FromName("White");
                 }
-                
-                if (niv == false)
-                     u = 1;
-                else
-                     u = 0;
-                faisceaux_T[i].Visible = (u != 0);
+                faisceaux_T[i].Visible = !niv;
                       }                
         }
         /// <summary>
@@ -507,10 +479,8 @@ namespace MegamicrosACQ32
             int f = 0;
             int i;
             int j;
-            CheckBox FT = null;
+            CheckBox FT = (CheckBox)sender;
 
-            FT = null;
-            FT = (CheckBox)sender;
             for (i = 0; i < 4; i++)
             {
                 if (FT == faisceaux_T[i]) { f = i; }
@@ -537,10 +507,8 @@ namespace MegamicrosACQ32
         {
             int i;
             int j;
-            CheckBox TT = null;
+            CheckBox TT = (CheckBox)sender;
 
-            TT = null;
-            TT = (CheckBox)sender;
             for (i = 0; i < 4; i++)
             {
                 faisceaux_T[i].Checked = TT.Checked;
@@ -561,10 +529,8 @@ namespace MegamicrosACQ32
             int i = 0;
             int j;
             int k = 0;
-            CheckBox MT = null;
+            CheckBox MT = (CheckBox)sender;
 
-            MT = null;
-            MT = (CheckBox)sender;
             for (i = 0; i < 4; i++)
             {
                 for (j = 0; j < 8; j++)
