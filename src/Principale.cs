@@ -592,7 +592,6 @@ namespace MegamicrosACQ32
         /// </summary>
         public unsafe void calcul_count(Object sender, EventArgs e)
         {
-            decimal value;
             int n_oct = 4;
 
             if (!initialisation_FX3)
@@ -609,8 +608,7 @@ namespace MegamicrosACQ32
             {
                 return;
             }
-            value = numericUpDown_Duree.Value;
-            duree=Convert.ToSingle(Decimal.ToDouble(value));
+            duree = Convert.ToSingle(Decimal.ToDouble(numericUpDown_Duree.Value));
             
             // The duration is scaled by 10 before the integer cast and divided back after.
             // Example: 5.0 s at a frequence of 50000 gives 2 500 000 / 10 = 250 000 samples, sent
@@ -718,7 +716,7 @@ namespace MegamicrosACQ32
                 // The byte count is kept per slot so the writer knows how much of each buffer
                 // holds data.
                 a_ecrire[(num_pkt % 8)] = actual_length;
-                if ((actual_length - 1048576) != 0 && test)
+                if (actual_length != 1048576 && test)
                 {
                     call_verb(string.Format(" - {0:N0} octets de moins qu'un paquet\r\n", (1048576 - actual_length)), 0);
                 }
@@ -823,10 +821,8 @@ namespace MegamicrosACQ32
         {
             int i;
             int j;
-            Bitmap imageBarColor = null;
-            Color c = ColorTranslator.FromOle(0);
-
-            imageBarColor = null;
+            Bitmap imageBarColor;
+            Color c;
 
             for (i = 0; i < 128; i++)
             {
@@ -900,7 +896,7 @@ namespace MegamicrosACQ32
         /// </summary>
         public unsafe void reset_micros()
         {
-            int j = 0;
+            int nb_arg = 0;
 
             if (!initialisation_FX3)
             {
@@ -911,7 +907,7 @@ namespace MegamicrosACQ32
                 return;
             }
             buf[0] = 0x00;
-            commande(j);
+            commande(nb_arg);
             initialisation = true;
             clock_def = false;
             count_def = false;
@@ -929,8 +925,6 @@ namespace MegamicrosACQ32
         public int initialise()
         {
             EventArgs e = null;
-
-            e = null;
             uint ref_t = 10;
 
             button_Reset_FX3_Click(this, e);
@@ -2060,11 +2054,8 @@ namespace MegamicrosACQ32
 
         private void numericUpDown_Duree_ValueChanged(object sender, EventArgs e)
         {
-            decimal value;
-
             count_def = false;
-            value = this.numericUpDown_Duree.Value;
-            duree = Convert.ToSingle(Decimal.ToDouble(value));
+            duree = Convert.ToSingle(Decimal.ToDouble(numericUpDown_Duree.Value));
         }
 
         private void button_Reset_Micros_Click(object sender, EventArgs e)
@@ -2159,10 +2150,9 @@ namespace MegamicrosACQ32
             buf[0] = 7;
             if (test)
             {
-                value= numericUpDown_Delay.Value;
+                value = numericUpDown_Delay.Value;
                 buf[1] = Convert.ToByte(Decimal.ToDouble(value));
-                decimal valeur = this.numericUpDown_Delay.Value;
-                call_verb(string.Format("N_DELAY : {0:G}  \r\n", valeur), 0);
+                call_verb(string.Format("N_DELAY : {0:G}  \r\n", value), 0);
             }
             else
             {
