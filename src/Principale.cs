@@ -1157,21 +1157,7 @@ namespace MegamicrosACQ32
         /// </summary>
         public void InitializeComponent()
         {
-            object[] items;
-            int[] tlm;
-            int[] tlm_1;
-            int[] tlm_2;
-            int[] tlm_3;
-            int[] tlm_4;
-            ComponentResourceManager resources = null;
-
-            items = null;
-            tlm_4 = null;
-            tlm_3 = null;
-            tlm_2 = null;
-            tlm_1 = null;
-            tlm = null;
-            resources = new ComponentResourceManager(typeof(Principale));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(Principale));
             this.pictureBox_CALBETOR = new PictureBox();
             this.pictureBox_ZENRINEX = new PictureBox();
             this.panel_Init = new Panel();
@@ -1279,25 +1265,24 @@ namespace MegamicrosACQ32
             // 
             this.listBox_Freq.FormattingEnabled = true;
             this.listBox_Freq.ItemHeight = 19;
-            items = new object[17];
-            items[0] = " 50 000";
-            items[1] = " 45 454";
-            items[2] = " 41 667";
-            items[3] = " 38 461";
-            items[4] = " 35 714";
-            items[5] = " 33 333";
-            items[6] = " 31 250   ";
-            items[7] = " 25 000   ";
-            items[8] = " 20 000   ";
-            items[9] = " 12 500   ";
-            items[10] = " 10 000   ";
-            items[11] = " 6 250   ";
-            items[12] = " 5 000   ";
-            items[13] = " 4 000   ";
-            items[14] = " 3 125   ";
-            items[15] = " 2 500   ";
-            items[16] = " 2 000";
-            this.listBox_Freq.Items.AddRange(items);
+            this.listBox_Freq.Items.AddRange(new object[] {
+            " 50 000",
+            " 45 454",
+            " 41 667",
+            " 38 461",
+            " 35 714",
+            " 33 333",
+            " 31 250   ",
+            " 25 000   ",
+            " 20 000   ",
+            " 12 500   ",
+            " 10 000   ",
+            " 6 250   ",
+            " 5 000   ",
+            " 4 000   ",
+            " 3 125   ",
+            " 2 500   ",
+            " 2 000"});
             this.listBox_Freq.Location = new System.Drawing.Point(128, 14);
             this.listBox_Freq.Name = "listBox_Freq";
             this.listBox_Freq.Size = new System.Drawing.Size(78, 23);
@@ -1429,28 +1414,25 @@ namespace MegamicrosACQ32
             // 
             this.numericUpDown_Duree.DecimalPlaces = 1;
             this.numericUpDown_Duree.Font = new System.Drawing.Font("Century Gothic", 12f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            tlm = new int[4];
-            tlm[0] = 1;
-            tlm[1] = 0;
-            tlm[2] = 0;
-            tlm[3] = 65536;
-            this.numericUpDown_Duree.Increment = new decimal(tlm);
+            this.numericUpDown_Duree.Increment = new decimal(new int[] {
+            1,
+            0,
+            0,
+            65536});
             this.numericUpDown_Duree.Location = new System.Drawing.Point(80, 14);
-            tlm_1 = new int[4];
-            tlm_1[0] = 300;
-            tlm_1[1] = 0;
-            tlm_1[2] = 0;
-            tlm_1[3] = 0;
-            this.numericUpDown_Duree.Maximum = new decimal(tlm_1);
+            this.numericUpDown_Duree.Maximum = new decimal(new int[] {
+            300,
+            0,
+            0,
+            0});
             this.numericUpDown_Duree.Name = "numericUpDown_Duree";
             this.numericUpDown_Duree.Size = new System.Drawing.Size(93, 27);
             this.numericUpDown_Duree.TabIndex = 1;
-            tlm_2 = new int[4];
-            tlm_2[0] = 5;
-            tlm_2[1] = 0;
-            tlm_2[2] = 0;
-            tlm_2[3] = 0;
-            this.numericUpDown_Duree.Value = new decimal(tlm_2);
+            this.numericUpDown_Duree.Value = new decimal(new int[] {
+            5,
+            0,
+            0,
+            0});
             this.numericUpDown_Duree.ValueChanged += new EventHandler(this.numericUpDown_Duree_ValueChanged);
             // 
             // label_Duree
@@ -1533,21 +1515,19 @@ namespace MegamicrosACQ32
             // 
             this.numericUpDown_Delay.Font = new System.Drawing.Font("Century Gothic", 12f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.numericUpDown_Delay.Location = new System.Drawing.Point(66, 17);
-            tlm_3 = new int[4];
-            tlm_3[0] = 16;
-            tlm_3[1] = 0;
-            tlm_3[2] = 0;
-            tlm_3[3] = 0;
-            this.numericUpDown_Delay.Maximum = new decimal(tlm_3);
+            this.numericUpDown_Delay.Maximum = new decimal(new int[] {
+            16,
+            0,
+            0,
+            0});
             this.numericUpDown_Delay.Name = "numericUpDown_Delay";
             this.numericUpDown_Delay.Size = new System.Drawing.Size(61, 27);
             this.numericUpDown_Delay.TabIndex = 2;
-            tlm_4 = new int[4];
-            tlm_4[0] = 10;
-            tlm_4[1] = 0;
-            tlm_4[2] = 0;
-            tlm_4[3] = 0;
-            this.numericUpDown_Delay.Value = new decimal(tlm_4);
+            this.numericUpDown_Delay.Value = new decimal(new int[] {
+            10,
+            0,
+            0,
+            0});
             this.numericUpDown_Delay.ValueChanged += new EventHandler(this.numericUpDown_Delay_ValueChanged);
             // 
             // button_Reset_PH
