@@ -228,7 +228,7 @@ namespace MegamicrosACQ32
             }
             if (components != null)
             {
-                ((IDisposable)(components)).Dispose();
+                components.Dispose();
             }
         }
         /// <summary>
